@@ -1,5 +1,4 @@
 using System;
-using dravaro;
 using IPETRONIK.IPEmotion.Acquisition.MalApi;
 using IPETRONIK.Shared.Types;
 using Xunit;
