@@ -77,8 +77,8 @@ namespace dravaro
             {
                 // Loop trough all canconnectors
                 List<IMalNode> canConnectors = mbus.ChildMalNodeList;
-                // foundError is reset per bus, but every break path also leaves the foreach, so in
-                // practice it is only ever false at this point.
+                // foundError is reset per bus, so a duplicate on one bus never stops the check of
+                // the next.
                 foundError = false;
                 for (int canIndex = 0; canIndex < canConnectors.Count; canIndex++)
                 {
@@ -118,8 +118,7 @@ namespace dravaro
                                         currentProbe.MalNode.AddStatusError(1, Configuration.Strings.MultipleCanID + " 0x" + foundCANId.ToString("X"));
                                         foundError = true;
                                         // Stops at the first duplicate found. Only one duplicate
-                                        // per bus is ever reported per run, and after a duplicate
-                                        // on one bus the remaining buses are not checked at all.
+                                        // per bus and CAN ID format is reported per run.
                                         break;
                                     }
                                 }
@@ -131,10 +130,9 @@ namespace dravaro
                     if (foundError)
                         break;
                 }
-                // A standard-format duplicate on this bus skips the extended-format check for the
-                // same bus and also ends the outer foreach, so later buses are never inspected.
-                if (foundError)
-                    break;
+                // A standard-format duplicate on this bus does not skip the extended-format check
+                // of the same bus or the buses after it.
+                foundError = false;
 
                 for (int canIndex = 0; canIndex < canConnectors.Count; canIndex++)
                 {
@@ -464,10 +462,9 @@ namespace dravaro
         {
             get
             {
-                // A 3-byte message holds 24 bits, but a 24-bit signal starting at bit 16 covers
-                // bits 16 to 39 (the last bit of byte 4). The DLC and the signal layout are
-                // exported exactly as written here.
-                return 3;
+                // The 24-bit signal starting at bit 16 covers bits 16 to 39 (the last bit of
+                // byte 4), so the message holds 5 bytes.
+                return 5;
             }
         }
 
@@ -570,7 +567,7 @@ namespace dravaro
         {
             get
             {
-                return 3;
+                return 5;
             }
         }
 
@@ -666,7 +663,7 @@ namespace dravaro
         {
             get
             {
-                return 3;
+                return 5;
             }
         }
 
@@ -762,7 +759,7 @@ namespace dravaro
         {
             get
             {
-                return 3;
+                return 5;
             }
         }
 

@@ -160,7 +160,7 @@ namespace dravaro.Tests
 
             Assert.Equal("Probe1_1234", channel.MessageName);
             Assert.Equal(0x123u, channel.CanId);
-            Assert.Equal((ushort)3, channel.MessageDlc);
+            Assert.Equal((ushort)5, channel.MessageDlc);
             Assert.Equal(16, channel.StartBit);
             Assert.Equal(24, channel.BitCount);
             Assert.Equal(ByteOrder.Intel, channel.ByteOrder);
