@@ -453,8 +453,7 @@ namespace dravaro
             {
                 // For example, a parent named Probe1 with serial number 1234 gives the message
                 // name "Probe1_1234".
-                string messageName = MalNode.ParentMalNode.Name + "_" + MalNode.ParentMalNode.GetParameter("serialNumber");
-                return messageName;
+                return MalNode.ParentMalNode.Name + "_" + MalNode.ParentMalNode.GetParameter("serialNumber");
             }
         }
 
@@ -470,12 +469,11 @@ namespace dravaro
 
         public uint CanId
         {
-            get 
-			{
+            get
+            {
                 // Unboxing to uint throws if the parameter is stored with any other type;
                 // CanIDValidation accepts only UInt32, which keeps this cast valid.
-                uint canId = (uint)malNode.ParentMalNode.GetParameter("canID");
-                return canId; 
+                return (uint)malNode.ParentMalNode.GetParameter("canID");
             }
         }
 
@@ -558,8 +556,7 @@ namespace dravaro
         {
             get
             {
-                string messageName = MalNode.ParentMalNode.Name + "_" + MalNode.ParentMalNode.GetParameter("serialNumber");
-                return messageName;
+                return MalNode.ParentMalNode.Name + "_" + MalNode.ParentMalNode.GetParameter("serialNumber");
             }
         }
 
@@ -573,10 +570,9 @@ namespace dravaro
 
         public uint CanId
         {
-            get 
-			{
-                uint canId = (uint)malNode.ParentMalNode.GetParameter("canID");
-                return canId; 
+            get
+            {
+                return (uint)malNode.ParentMalNode.GetParameter("canID");
             }
         }
 
@@ -654,8 +650,7 @@ namespace dravaro
         {
             get
             {
-                string messageName = MalNode.ParentMalNode.Name + "_" + MalNode.ParentMalNode.GetParameter("serialNumber");
-                return messageName;
+                return MalNode.ParentMalNode.Name + "_" + MalNode.ParentMalNode.GetParameter("serialNumber");
             }
         }
 
@@ -669,10 +664,9 @@ namespace dravaro
 
         public uint CanId
         {
-            get 
-			{
-                uint canId = (uint)malNode.ParentMalNode.GetParameter("canID");
-                return canId; 
+            get
+            {
+                return (uint)malNode.ParentMalNode.GetParameter("canID");
             }
         }
 
@@ -750,8 +744,7 @@ namespace dravaro
         {
             get
             {
-                string messageName = MalNode.ParentMalNode.Name + "_" + MalNode.ParentMalNode.GetParameter("serialNumber");
-                return messageName;
+                return MalNode.ParentMalNode.Name + "_" + MalNode.ParentMalNode.GetParameter("serialNumber");
             }
         }
 
@@ -765,10 +758,9 @@ namespace dravaro
 
         public uint CanId
         {
-            get 
-			{
-                uint canId = (uint)malNode.ParentMalNode.GetParameter("canID");
-                return canId; 
+            get
+            {
+                return (uint)malNode.ParentMalNode.GetParameter("canID");
             }
         }
 
