@@ -817,7 +817,6 @@ namespace dravaro
 
             if (type.Equals(baud.GetType()))
             {
-                baud = ((UInt32)newBaud);
                 // "oldBaud" is written only when a change is accepted, so it keeps the last valid
                 // baud rate.
                 MalNode.SetParameter("oldBaud", setting_o);
@@ -841,7 +840,6 @@ namespace dravaro
 
             if (type.Equals(baud.GetType()))
             {
-                baud = ((UInt32)newDeviceBaud);
                 // Same pattern as BaudValidation, applied to the device baud rate and
                 // "oldDeviceBaud".
                 MalNode.SetParameter("oldDeviceBaud", setting_o);
