@@ -15,10 +15,10 @@ namespace dravaro
         public void PreDetectHardware() {}
         public void PostDetectHardware() 
         {
-            // Loop trough all databuses
+            // Loop through all databuses
             foreach (IMalNode databus in MalNode.ChildMalNodeList)
             {
-                // Loop trough all canconnectors
+                // Loop through all canconnectors
                 List<IMalNode> canConnectors = databus.ChildMalNodeList;
                 for (int canIndex = 0; canIndex < canConnectors.Count; canIndex++)
                 {
@@ -27,7 +27,7 @@ namespace dravaro
                     // be a CWCanConnector, and every child of a connector a CWCurrentProbe.
                     CWCanConnector canConnector = canConnectors[canIndex].Extension as CWCanConnector;
 
-                    //loop trough all currentprobes
+                    //loop through all currentprobes
                     List<IMalNode> currentProbes = canConnector.MalNode.ChildMalNodeList;
                     for (int currentProbeIndex = 0; currentProbeIndex < currentProbes.Count; currentProbeIndex++)
                     {
@@ -55,7 +55,7 @@ namespace dravaro
 
             foreach (IMalNode mbus in mbusList)
             {
-                // Loop trough all canconnectors
+                // Loop through all canconnectors
                 List<IMalNode> canConnectors = mbus.ChildMalNodeList;
                 for (int canIndex = 0; canIndex < canConnectors.Count; canIndex++)
                 {
@@ -75,7 +75,7 @@ namespace dravaro
 
             foreach (IMalNode mbus in mbusList)
             {
-                // Loop trough all canconnectors
+                // Loop through all canconnectors
                 List<IMalNode> canConnectors = mbus.ChildMalNodeList;
                 // foundError is reset per bus, so a duplicate on one bus never stops the check of
                 // the next.
@@ -84,7 +84,7 @@ namespace dravaro
                 {
                     CWCanConnector canConnector = canConnectors[canIndex].Extension as CWCanConnector;
 
-                    //loop trough all currentprobes
+                    //loop through all currentprobes
                     List<IMalNode> currentProbes = canConnector.MalNode.ChildMalNodeList;
                     for (int currentProbeIndex = 0; currentProbeIndex < currentProbes.Count; currentProbeIndex++)
                     {
@@ -141,7 +141,7 @@ namespace dravaro
                     // comparison using the last extended ID held in foundCANId.
                     isExpanded = false;
                     CWCanConnector canConnector = canConnectors[canIndex].Extension as CWCanConnector;
-                    //loop trough all currentprobes
+                    //loop through all currentprobes
                     List<IMalNode> currentProbes = canConnector.MalNode.ChildMalNodeList;
                     for (int currentProbeIndex = 0; currentProbeIndex < currentProbes.Count; currentProbeIndex++)
                     {
